@@ -35,15 +35,14 @@ public class EnemyGenerator : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Snaps a point to the nearest Ground tile. Needs at least one tile; if grounds[0] itself is
-	/// nearest, the strict comparison never fires and the result stays at (0, 0.1, 0).
+	/// Snaps a point to the nearest Ground tile, grounds[0] included. Needs at least one tile.
 	/// </summary>
 	Vector3 Corret(Vector3 position)
 	{
 		GameObject[] grounds = GameObject.FindGameObjectsWithTag("Ground");
 		int x = 0, y = 0;
 		Vector3 delta = grounds[0].transform.position - position;
-		float minDist = delta.sqrMagnitude;
+		float minDist = float.MaxValue;
 		for (int i = 0; i < grounds.Length; i++)
 		{
 			delta = grounds[i].transform.position - position;

@@ -105,8 +105,8 @@ public class Player : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Same nearest-tile search as in EnemyGenerator; if the first Ground tile is nearest, the
-	/// result stays at x = 0, z = 0.
+	/// Same nearest-tile search as in EnemyGenerator: moves onto the nearest Ground tile, the first
+	/// one included.
 	/// </summary>
 	void pr()
 	{
@@ -114,7 +114,7 @@ public class Player : MonoBehaviour {
 		GameObject[] grounds = GameObject.FindGameObjectsWithTag("Ground");
 		int x = 0, y = 0;
 		Vector3 delta = grounds[0].transform.position - transform.position;
-		float minDist = delta.sqrMagnitude;
+		float minDist = float.MaxValue;
 		for (int i = 0; i < grounds.Length; i++)
 		{
 			delta = grounds[i].transform.position - transform.position;
