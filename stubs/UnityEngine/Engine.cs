@@ -83,7 +83,10 @@ namespace UnityEngine
 					found = true;
 				}
 			}
-			hit.point = ray.origin + ray.direction * nearest;
+			if (found)
+			{
+				hit.point = ray.origin + ray.direction * nearest;
+			}
 			return found;
 		}
 
