@@ -87,10 +87,6 @@ namespace UnityEngine
 			foreach (Component part in components.Where(part => part != transform))
 			{
 				Component clone = part.Clone();
-				if (clone is MonoBehaviour script)
-				{
-					script.started = false;
-				}
 				copy.Attach(clone);
 				copies[part] = clone;
 			}
