@@ -156,7 +156,7 @@ public class PathGrid : MonoBehaviour {
 		int cnt = 0;
 		float add = (float)(StepGrid*0.1f);
 		Vector3 CubeSize = new Vector3(add, add, add);
-		Vector3 centr = new Vector3((float)(-Lenght*0.5f), 0, (float)(-Wight*0.5f));
+		Vector3 centr = new Vector3((float)(-Lenght*0.5f+transform.position.x), 0, (float)(-Wight*0.5f+transform.position.z));
 		for (int k = 0; k < Lsize; k++)		
 		{
 			for (int i = 0; i < Wsize; i++)
@@ -298,8 +298,7 @@ public class PathGrid : MonoBehaviour {
 	
 	/// <summary>
 	/// Returns target level minus this cell's level: the number of wave steps between them, 0 when
-	/// off the grid or before any fill. The target cell is looked up via centr while the position
-	/// uses localCentr.
+	/// off the grid or before any fill.
 	/// </summary>
 	public static int GetLenght(Vector3 stay)
 	{
@@ -308,7 +307,7 @@ public class PathGrid : MonoBehaviour {
 			return 0;
 		}
 		
-		Vector3 dirv = stay-localCentr;
+		Vector3 dirv = stay-centr;
 		float addd = 1f/(((float)SGrid));
 		dirv*=addd;
 		//округял координаты, чтоб определить точку массива
@@ -427,7 +426,10 @@ public class PathGrid : MonoBehaviour {
 		
 		// Marks the cell with height -1 so its neighbours' height check cuts it out of the wave,
 		// then refills and reports true when some enemy is left with no direction.
-		Matrix[mind] = -1;
+		if (x >= 0 && x < Lsize && y >= 0 && y < Wsize)
+		{
+			Matrix[mind] = -1;
+		}
 		FillTarget(target);
 		
 		GameObject[] obj = GameObject.FindGameObjectsWithTag(EnTag);
@@ -462,7 +464,7 @@ public class PathGrid : MonoBehaviour {
 			return new Vector3(0, 0, 0);
 		}
 		//смотрим откуда мы пришли
-		Vector3 dirv = stay-localCentr;
+		Vector3 dirv = stay-centr;
 		float addd = 1f/(((float)SGrid));
 		dirv*=addd;
 		//округял координаты, чтоб определить точку массива
@@ -478,7 +480,7 @@ public class PathGrid : MonoBehaviour {
 		//смотрим уровень
 		int level = PathMatrix[mind];
 		//записываем координаты
-		Vector3 cor = new Vector3((float)(x*SGrid), (float)(Matrix[mind]), (float)(y*SGrid))+localCentr-stay;
+		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, (float)(Matrix[mind]), (float)(y*SGrid)+centr.z)-stay;
 		//записываем в сомнительное напрвление
 		Vector3 max = new Vector3(0, 0, 0);
 		//перебираем 8-сосе ячейки, в поиске лучшей ячейки
@@ -491,7 +493,7 @@ public class PathGrid : MonoBehaviour {
 			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathMatrix[Nmind])
 			{
 				level = PathMatrix[Nmind];
-				max = new Vector3((float)(newX*SGrid), (float)(Matrix[Nmind]), (float)(newY*SGrid))+localCentr-stay;
+				max = new Vector3((float)(newX*SGrid)+centr.x, (float)(Matrix[Nmind]), (float)(newY*SGrid)+centr.z)-stay;
 			}
 		}
 		//если мы слишком далеко от лучшей ячейки, то вернем направление к ячейке, если поинуть радиус и ячейка не является тупиком
@@ -541,7 +543,7 @@ public class PathGrid : MonoBehaviour {
 		//смотрим уровень
 		int level = PathFlight[mind];
 		//записываем координаты
-		Vector3 cor = new Vector3((float)(x*SGrid), (float)(Flight[mind]), (float)(y*SGrid))+centr-stay;
+		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, (float)(Flight[mind]), (float)(y*SGrid)+centr.z)-stay;
 		//записываем в сомнительное напрвление
 		Vector3 max = new Vector3(0, 0, 0);
 		//перебираем 8-сосе ячейки, в поиске лучшей ячейки
@@ -554,7 +556,7 @@ public class PathGrid : MonoBehaviour {
 			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathFlight[Nmind])
 			{
 				level = PathFlight[Nmind];
-				max = new Vector3((float)(newX*SGrid), (float)(Flight[Nmind]), (float)(newY*SGrid))+centr-stay;
+				max = new Vector3((float)(newX*SGrid)+centr.x, (float)(Flight[Nmind]), (float)(newY*SGrid)+centr.z)-stay;
 			}
 		}
 		//если мы слишком далеко от лучшей ячейки, то вернем направление к ячейке, если поинуть радиус и ячейка не является тупиком

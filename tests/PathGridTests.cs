@@ -6,7 +6,7 @@ using Xunit;
 public class PathGridTests : SceneTest
 {
 	// Lays rows of Ground tiles, (first x, last x, z) each, and aims PathGrid at the tile at (targetX, 0).
-	static void Floor(int targetX, params (int from, int to, int z)[] rows)
+	static PathGrid Floor(int targetX, params (int from, int to, int z)[] rows)
 	{
 		GameObject tile = Game.Tile();
 		GameObject target = null;
@@ -21,7 +21,7 @@ public class PathGridTests : SceneTest
 				}
 			}
 		}
-		Game.Grid(target.transform);
+		return Game.Grid(target.transform);
 	}
 
 	[Fact]
@@ -51,6 +51,27 @@ public class PathGridTests : SceneTest
 		Assert.False(PathGrid.TestLock(new Vector3(3, 0, 0)));
 		Engine.Frame();
 		Assert.True(PathGrid.TestLock(new Vector3(1, 0, 0)));
+		Engine.Frame();
+		Assert.False(PathGrid.TestLock(new Vector3(30, 0, 0)));
+	}
+
+	[Fact]
+	public void AGridAwayFromTheOriginLeadsAnEnemyOverTheSameTiles()
+	{
+		Floor(5, (0, 5, 0)).transform.position = new Vector3(3, 1, 2);
+		GameObject enemy = (GameObject)UnityEngine.Object.Instantiate(Game.EnemyPrefab());
+		enemy.transform.position = new Vector3(1, 0.1f, 0);
+		Time.deltaTime = Game.DeltaTime;
+		Engine.Frame();
+		Assert.Equal(4, PathGrid.GetLenght(enemy.transform.position));
+		Assert.Equal(new Vector3(1, 0, 0), PathGrid.FilightDir(new Vector3(1, 0.5f, 0)));
+		for (int i = 0; i < 10; i++)
+		{
+			Engine.Frame();
+		}
+		Assert.Equal(new Vector3(5, 0.1f, 0), enemy.transform.position);
+		Engine.DrawGizmos();
+		Assert.Contains(Gizmos.drawn, drawing => drawing.A == new Vector3(5, 0.5f, 0));
 	}
 
 	[Fact]
