@@ -31,21 +31,17 @@ public class AroundCastle : MonoBehaviour {
 		}
 		space = 1;
 		RoomGenerator();
-		TonelGenerator();
+		TunnelGenerator();
 		WallGenerator();
 	}
 	
 	Vector3 Center()
 	{
-		return new Vector3(((float)LevelSize)*0.5f, 0, ((float)LevelSize)*0.5f);
+		return new Vector3(LevelSize*0.5f, 0, LevelSize*0.5f);
 	}
 	
 	void RoomGenerator()
 	{
-		int i = 0;
-		// Each floor cell is worth 1/(LevelSize*LevelSize) of the map, so with 40 that is 1/1600
-		// per tile.
-		float osn = 1f/((float)(LevelSize*LevelSize));
 		while (true)
 		{
 			// Random.Range with ints excludes the upper bound, so sizes run from RoomSizeMin to
@@ -58,14 +54,13 @@ public class AroundCastle : MonoBehaviour {
 			// adds 0, so the loop keeps trying.
 			if (space - room < CleanSpace)
 				return;
-			i++;
 			space -= room;
 		}
 	}
 	
-	bool TestRoom(int x, int y, int Width, int Heigh)
+	bool TestRoom(int x, int y, int Width, int Height)
 	{
-		for (int yy = y; yy < y + Heigh; yy++)
+		for (int yy = y; yy < y + Height; yy++)
 		{
 			for (int xx = x; xx < x + Width; xx++)
 			{
@@ -116,29 +111,31 @@ public class AroundCastle : MonoBehaviour {
 	/// Returns the map fraction of cells newly turned to floor; cells already floor are skipped and
 	/// add nothing.
 	/// </summary>
-	float CreateRoom(int x, int y, int Width, int Heigh)
+	float CreateRoom(int x, int y, int Width, int Height)
 	{
-		float osn = 1f/((float)(LevelSize*LevelSize));
-		float Can = 0f;
-		for (int yy = y; yy < y + Heigh; yy++)
+		// Each floor cell is worth 1/(LevelSize*LevelSize) of the map, so with 40 that is 1/1600
+		// per tile.
+		float cellShare = 1f/(LevelSize*LevelSize);
+		float added = 0f;
+		for (int yy = y; yy < y + Height; yy++)
 		{
 			for (int xx = x; xx < x + Width; xx++)
 			{
 				if (Matrix[xx + yy * LevelSize] == 0)
 				{
-					Can+= osn;
+					added+= cellShare;
 					CreateDot(xx, yy);
 				}
 			}
 		}
-		return Can;
+		return added;
 	}
 	
 	/// <summary>
 	/// Keeps joining two random regions until the labelling finds only one, so every floor tile
 	/// ends up reachable.
 	/// </summary>
-	void TonelGenerator()
+	void TunnelGenerator()
 	{
 		MatrixP = new int[LevelSize*LevelSize];
 		ArrayList lst = TestParts();
@@ -154,13 +151,13 @@ public class AroundCastle : MonoBehaviour {
 				b = UnityEngine.Random.Range(0, lst.Count);
 			}
 			
-			BuildTonelNear((int)lst[a], (int)lst[b]);
+			BuildTunnelNear((int)lst[a], (int)lst[b]);
 			
 			lst = TestParts();
 		}
 	}
 	
-	void BuildTonelNear(int fr, int to)
+	void BuildTunnelNear(int fr, int to)
 	{
 		int fry = 0, frx = 0;
 		int toy = 0, tox = 0;
@@ -203,7 +200,7 @@ public class AroundCastle : MonoBehaviour {
 		}
 	}
 	
-	int[] setinto(int[] matrix, int val, int to)
+	int[] Relabel(int[] matrix, int val, int to)
 	{
 		for (int i = 0; i < matrix.Length; i++)
 		{
@@ -226,7 +223,6 @@ public class AroundCastle : MonoBehaviour {
 	ArrayList TestParts()
 	{
 		int cnt = 0;
-		int cnt2 = 0;
 		int i;
 		for (i = 0; i < MatrixP.Length; i++)
 		{
@@ -254,8 +250,7 @@ public class AroundCastle : MonoBehaviour {
 					{
 						if (x != y)
 						{
-							cnt2++;
-							MatrixP = setinto(MatrixP, y, x);
+							MatrixP = Relabel(MatrixP, y, x);
 							// Remove on an ArrayList of boxed ints removes by value, not by index.
 							lst.Remove(y);
 							y = x;
