@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves one tile at a time toward posto, and only picks the next tile once it has fully arrived.
+/// Moves one tile at a time toward its destination, and only picks the next tile once it has arrived.
 /// </summary>
 public class Enemy : MonoBehaviour {
 
 	public GameObject PlayerModel;
 	
-	Vector3 posto;
+	Vector3 destination;
 	bool animated;
 	
 	public float MoveSpeed = 2;
@@ -15,18 +15,18 @@ public class Enemy : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		posto = transform.position;
+		destination = transform.position;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		Vector3 Delta = posto-transform.position;
+		Vector3 Delta = destination-transform.position;
 		Vector3 nextMoveOn = Vector3.Lerp(new Vector3(0,0,0), Delta.normalized, Time.deltaTime*MoveSpeed);
 		// Snaps to the target when this frame's step would overshoot, so the position reaches
-		// posto exactly and the arrival test below can succeed.
+		// destination exactly and the arrival test below can succeed.
 		if (nextMoveOn.sqrMagnitude > Delta.sqrMagnitude)
 		{
-			transform.position = posto;
+			transform.position = destination;
 		}
 		else
 		{
@@ -53,7 +53,7 @@ public class Enemy : MonoBehaviour {
 			PlayerModel.transform.localRotation = Quaternion.AngleAxis(a,Vector3.up)*Quaternion.AngleAxis(90,Vector3.left);
 		}
 		
-		animated = posto != transform.position;
+		animated = destination != transform.position;
 		if (animated)
 			return;
 		
@@ -72,10 +72,10 @@ public class Enemy : MonoBehaviour {
 				Delta.z = Delta.z/Mathf.Abs(Delta.z);
 			nextPos+=Delta;
 		}
-		posto = nextPos;
+		destination = nextPos;
 	}
 	
 	void OnDrawGizmos() {
-		Gizmos.DrawLine(transform.position, posto);
+		Gizmos.DrawLine(transform.position, destination);
 	}
 }

@@ -30,14 +30,14 @@ public class EnemyGenerator : MonoBehaviour {
 		{
 			GameObject obj = (GameObject)Instantiate(Enemy);
 			Vector3 Position = new Vector3(UnityEngine.Random.Range(-randomRange, randomRange), 0.1f, UnityEngine.Random.Range(-randomRange, randomRange))+transform.position;
-			obj.transform.position = Corret(Position);
+			obj.transform.position = SnapToGround(Position);
 		}
 	}
 	
 	/// <summary>
 	/// Snaps a point to the nearest Ground tile, grounds[0] included. Needs at least one tile.
 	/// </summary>
-	Vector3 Corret(Vector3 position)
+	Vector3 SnapToGround(Vector3 position)
 	{
 		GameObject[] grounds = GameObject.FindGameObjectsWithTag("Ground");
 		int x = 0, y = 0;
@@ -49,8 +49,7 @@ public class EnemyGenerator : MonoBehaviour {
 			if (delta.sqrMagnitude < minDist)
 			{
 				minDist = delta.sqrMagnitude;
-				Vector3 surPoint = grounds[i].transform.position;
-				x = (int)Mathf.Floor(surPoint.x);
+				x = (int)Mathf.Floor(grounds[i].transform.position.x);
 				y = (int)Mathf.Floor(grounds[i].transform.position.z);
 			}
 		}

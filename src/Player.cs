@@ -7,7 +7,7 @@ public class Player : MonoBehaviour {
 
 	public GameObject PlayerModel;
 	
-	Vector3 posto;
+	Vector3 destination;
 	bool animated;
 	public float MoveSpeed = 1;
 	
@@ -23,13 +23,13 @@ public class Player : MonoBehaviour {
 		// Snaps to the nearest Ground tile on the first Update, once the level has been built.
 		if (!setpos)
 		{
-			pr();
+			SnapToGround();
 		}
-		Vector3 Delta = posto-transform.position;
+		Vector3 Delta = destination-transform.position;
 		Vector3 nextMoveOn = Vector3.Lerp(new Vector3(0,0,0), Delta.normalized, Time.deltaTime*MoveSpeed);
 		if (nextMoveOn.sqrMagnitude > Delta.sqrMagnitude)
 		{
-			transform.position = posto;
+			transform.position = destination;
 		}
 		else
 		{
@@ -54,7 +54,7 @@ public class Player : MonoBehaviour {
 			}
 			PlayerModel.transform.localRotation = Quaternion.AngleAxis(a,Vector3.up)*Quaternion.AngleAxis(90,Vector3.left);
 		}
-		animated = posto != transform.position;
+		animated = destination != transform.position;
 		if (animated)
 			return;
 		
@@ -65,18 +65,18 @@ public class Player : MonoBehaviour {
 			// Steps only when a ray from 10 above the destination tile hits something other than
 			// layers 8 and 10; wall tiles sit on layer 10, so they block the step. Keys add up, so
 			// D with W moves diagonally.
-			Ray rey = new Ray(nextPos + new Vector3(1, 10, 0), Vector3.down);
+			Ray ray = new Ray(nextPos + new Vector3(1, 10, 0), Vector3.down);
 			RaycastHit hit;
-			if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 10)))
+			if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 10)))
 			{
 				nextPos+=new Vector3(1, 0, 0);
 			}
 		}
 		if (Input.GetKey(KeyCode.A))
 		{
-			Ray rey = new Ray(nextPos + new Vector3(-1, 10, 0), Vector3.down);
+			Ray ray = new Ray(nextPos + new Vector3(-1, 10, 0), Vector3.down);
 			RaycastHit hit;
-			if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 10)))
+			if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 10)))
 			{
 				nextPos+=new Vector3(-1, 0, 0);
 			}
@@ -84,31 +84,31 @@ public class Player : MonoBehaviour {
 		
 		if (Input.GetKey(KeyCode.W))
 		{
-			Ray rey = new Ray(nextPos + new Vector3(0,10, 1), Vector3.down);
+			Ray ray = new Ray(nextPos + new Vector3(0,10, 1), Vector3.down);
 			RaycastHit hit;
-			if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 10)))
+			if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 10)))
 			{
 				nextPos+=new Vector3(0,0, 1);
 			}
 		}
 		if (Input.GetKey(KeyCode.S))
 		{
-			Ray rey = new Ray(nextPos + new Vector3(0,10, -1), Vector3.down);
+			Ray ray = new Ray(nextPos + new Vector3(0,10, -1), Vector3.down);
 			RaycastHit hit;
-			if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 10)))
+			if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 10)))
 			{
 				nextPos+=new Vector3(0, 0, -1);
 			}
 		}
 		
-		posto = nextPos;
+		destination = nextPos;
 	}
 	
 	/// <summary>
 	/// Same nearest-tile search as in EnemyGenerator: moves onto the nearest Ground tile, the first
 	/// one included.
 	/// </summary>
-	void pr()
+	void SnapToGround()
 	{
 		setpos = true;
 		GameObject[] grounds = GameObject.FindGameObjectsWithTag("Ground");
@@ -121,13 +121,12 @@ public class Player : MonoBehaviour {
 			if (delta.sqrMagnitude < minDist)
 			{
 				minDist = delta.sqrMagnitude;
-				Vector3 surPoint = grounds[i].transform.position;
-				x = (int)Mathf.Floor(surPoint.x);
+				x = (int)Mathf.Floor(grounds[i].transform.position.x);
 				y = (int)Mathf.Floor(grounds[i].transform.position.z);
 			}
 		}
 		
 		transform.position = new Vector3(x, 0.1f, y);
-		posto = transform.position;
+		destination = transform.position;
 	}
 }
