@@ -100,11 +100,11 @@ public class PathGrid : MonoBehaviour {
 			for (int i = 0; i < Wsize; i++)
 			{
 				//создаем рай
-				Ray rey = new Ray(new Vector3((float)(k*StepGrid), (float)Height, (float)(i*StepGrid))+centr, Vector3.down);
+				Ray ray = new Ray(new Vector3((float)(k*StepGrid), (float)Height, (float)(i*StepGrid))+centr, Vector3.down);
 				//объект в который будт записана инфа о коллайдере в который врезался луч
 				
 				//если луч врезался
-				if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 10)))
+				if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 10)))
 				{
 					Matrix[cnt] = hit.point.y;
 				}
@@ -124,11 +124,11 @@ public class PathGrid : MonoBehaviour {
 			for (int i = 0; i < Wsize; i++)
 			{
 				//создаем рай
-				Ray rey = new Ray(new Vector3((float)(k*StepGrid), (float)Height, (float)(i*StepGrid))+centr, Vector3.down);
+				Ray ray = new Ray(new Vector3((float)(k*StepGrid), (float)Height, (float)(i*StepGrid))+centr, Vector3.down);
 				//объект в который будт записана инфа о коллайдере в который врезался луч
 				
 				//если луч врезался
-				if (Physics.Raycast(rey, out hit, 100, ~(1 << 8 | 1 << 9 | 1 << 10)))
+				if (Physics.Raycast(ray, out hit, 100, ~(1 << 8 | 1 << 9 | 1 << 10)))
 				{
 					Flight[cnt] = hit.point.y;
 				}
@@ -161,11 +161,11 @@ public class PathGrid : MonoBehaviour {
 		{
 			for (int i = 0; i < Wsize; i++)
 			{
-				xyz = new Vector3((float)(k*StepGrid), (float)(Matrix[cnt]+0), (float)(i*StepGrid))+centr;
+				xyz = new Vector3((float)(k*StepGrid), Matrix[cnt], (float)(i*StepGrid))+centr;
 				
 				if (PathMatrix != null)
 				{
-					float a = ((float)PathMatrix[cnt])/((float)adaptiveLevel);
+					float a = (float)PathMatrix[cnt]/adaptiveLevel;
 					Gizmos.color = new Color(a, a, a);
 				}
 				
@@ -178,7 +178,7 @@ public class PathGrid : MonoBehaviour {
 	static void FillAround(int x, int y, int level)
 	{
 		//индекс массива
-		int mind = x*matrixx+y;
+		int index = x*matrixx+y;
 		//если мы не пытаемся заполнить ячейку за пределом поля, а такое может быть, если это не запустить изначально
 		if (x >= 0 && x < Lsize && y >= 0 && y < Wsize)
 		{
@@ -187,17 +187,17 @@ public class PathGrid : MonoBehaviour {
 				int newX = x + xadd[i];
 				int newY = y + yadd[i];
 				
-				int nnd = newX*matrixx+newY;
+				int nextIndex = newX*matrixx+newY;
 				
 				// Neighbours are joined only when their heights differ by less than
 				// MaxDestruction; a larger step ends the wave there.
-				if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && Mathf.Abs(Matrix[nnd]-Matrix[mind])<MDestruction)
+				if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && Mathf.Abs(Matrix[nextIndex]-Matrix[index])<MDestruction)
 				{
 					//если заполняем поле с большим значением, значит оно было заполнено ранее,
 					//но оно точно имело приоритетней большую метку, поэтому мы прекращаем заполнение этого "пути" дальше
-					if (PathMatrix[nnd] < level)
+					if (PathMatrix[nextIndex] < level)
 					{
-						PathMatrix[nnd] = level;
+						PathMatrix[nextIndex] = level;
 						//добавляем в стек записз перебиравшую полв грани
 						//потом это будет позци заполняемая позже
 						steka[stekcount] = newY;
@@ -263,7 +263,7 @@ public class PathGrid : MonoBehaviour {
 	static void FlightAround(int x, int y, int level)
 	{
 		//индекс массива
-		int mind = x*matrixx+y;
+		int index = x*matrixx+y;
 		//если мы не пытаемся заполнить ячейку за пределом поля, а такое может быть, если это не запустить изначально
 		if (x >= 0 && x < Lsize && y >= 0 && y < Wsize)
 		{
@@ -275,15 +275,15 @@ public class PathGrid : MonoBehaviour {
 				int newY = y + yadd[i];
 				
 				//в индекс перести не можем, только после проверок
-				int nnd = newX*matrixx+newY;
+				int nextIndex = newX*matrixx+newY;
 				
-				if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && Mathf.Abs(Flight[nnd]-Flight[mind])<MDestruction)
+				if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && Mathf.Abs(Flight[nextIndex]-Flight[index])<MDestruction)
 				{
 					//если заполняем поле с большим значением, значит оно было заполнено ранее,
 					//но оно точно имело приоритетней большую метку, поэтому мы прекращаем заполнение этого "пути" дальше
-					if (PathFlight[nnd] < level)
+					if (PathFlight[nextIndex] < level)
 					{
-						PathFlight[nnd] = level;
+						PathFlight[nextIndex] = level;
 						//добавляем в стек записз перебиравшую полв грани
 						//потом это будет позци заполняемая позже
 						steka[stekcount] = newY;
@@ -308,8 +308,8 @@ public class PathGrid : MonoBehaviour {
 		}
 		
 		Vector3 dirv = stay-centr;
-		float addd = 1f/(((float)SGrid));
-		dirv*=addd;
+		float cellsPerUnit = 1f/(float)SGrid;
+		dirv*=cellsPerUnit;
 		//округял координаты, чтоб определить точку массива
 		int x = (int)Mathf.Floor(dirv.x+0.5f);
 		int y = (int)Mathf.Floor(dirv.z+0.5f);
@@ -325,7 +325,7 @@ public class PathGrid : MonoBehaviour {
 		
 		//повторяем икс процесс, но для цили
 		dirv = target-centr;
-		dirv *= addd;
+		dirv *= cellsPerUnit;
 		x = (int)Mathf.Floor(dirv.x+0.5f);
 		y = (int)Mathf.Floor(dirv.z+0.5f);
 		
@@ -393,8 +393,8 @@ public class PathGrid : MonoBehaviour {
 	{
 		TempTarget = target;
 		Vector3 dirv = target-centr;
-		float addd = 1f/(((float)SGrid));
-		dirv*=addd;
+		float cellsPerUnit = 1f/(float)SGrid;
+		dirv*=cellsPerUnit;
 		int x = (int)Mathf.Floor(dirv.x+0.5f);
 		int y = (int)Mathf.Floor(dirv.z+0.5f);
 		if (x < 0 || x >= Lsize || y < 0 || y >= Wsize)
@@ -414,11 +414,11 @@ public class PathGrid : MonoBehaviour {
 	public static bool TestLock(Vector3 position)
 	{
 		Vector3 dirv = position-centr;
-		float addd = 1f/(((float)SGrid));
-		dirv*=addd;
+		float cellsPerUnit = 1f/(float)SGrid;
+		dirv*=cellsPerUnit;
 		int x = (int)Mathf.Floor(dirv.x+0.5f);
 		int y = (int)Mathf.Floor(dirv.z+0.5f);
-		int mind = x*matrixx+y;
+		int index = x*matrixx+y;
 		if (PathMatrix == null)
 		{
 			return true;
@@ -428,7 +428,7 @@ public class PathGrid : MonoBehaviour {
 		// then refills and reports true when some enemy is left with no direction.
 		if (x >= 0 && x < Lsize && y >= 0 && y < Wsize)
 		{
-			Matrix[mind] = -1;
+			Matrix[index] = -1;
 		}
 		FillTarget(target);
 		
@@ -465,22 +465,22 @@ public class PathGrid : MonoBehaviour {
 		}
 		//смотрим откуда мы пришли
 		Vector3 dirv = stay-centr;
-		float addd = 1f/(((float)SGrid));
-		dirv*=addd;
+		float cellsPerUnit = 1f/(float)SGrid;
+		dirv*=cellsPerUnit;
 		//округял координаты, чтоб определить точку массива
 		int x = (int)Mathf.Floor(dirv.x+0.5f);
 		int y = (int)Mathf.Floor(dirv.z+0.5f);
 		//индекс массива
-		int mind = x*matrixx + y;
+		int index = x*matrixx + y;
 		//если находимся вне массива, то возвращаемся в нулевое значение(максимум)
 		if (x < 0 || x >= Lsize || y < 0 || y >= Wsize)
 		{
 			return new Vector3(0, 0, 0);
 		}
 		//смотрим уровень
-		int level = PathMatrix[mind];
+		int level = PathMatrix[index];
 		//записываем координаты
-		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, (float)(Matrix[mind]), (float)(y*SGrid)+centr.z)-stay;
+		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, Matrix[index], (float)(y*SGrid)+centr.z)-stay;
 		//записываем в сомнительное напрвление
 		Vector3 max = new Vector3(0, 0, 0);
 		//перебираем 8-сосе ячейки, в поиске лучшей ячейки
@@ -488,12 +488,12 @@ public class PathGrid : MonoBehaviour {
 		{
 			int newX = x + xadd8[i];
 			int newY = y + yadd8[i];
-			int Nmind = newX*matrixx + newY;
+			int nextIndex = newX*matrixx + newY;
 			
-			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathMatrix[Nmind])
+			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathMatrix[nextIndex])
 			{
-				level = PathMatrix[Nmind];
-				max = new Vector3((float)(newX*SGrid)+centr.x, (float)(Matrix[Nmind]), (float)(newY*SGrid)+centr.z)-stay;
+				level = PathMatrix[nextIndex];
+				max = new Vector3((float)(newX*SGrid)+centr.x, Matrix[nextIndex], (float)(newY*SGrid)+centr.z)-stay;
 			}
 		}
 		//если мы слишком далеко от лучшей ячейки, то вернем направление к ячейке, если поинуть радиус и ячейка не является тупиком
@@ -528,22 +528,22 @@ public class PathGrid : MonoBehaviour {
 		}
 		//смотрим откуда мы пришли
 		Vector3 dirv = stay-centr;
-		float addd = 1f/(((float)SGrid));
-		dirv*=addd;
+		float cellsPerUnit = 1f/(float)SGrid;
+		dirv*=cellsPerUnit;
 		//округял координаты, чтоб определить точку массива
 		int x = (int)Mathf.Floor(dirv.x+0.5f);
 		int y = (int)Mathf.Floor(dirv.z+0.5f);
 		//индекс массива
-		int mind = x*matrixx + y;
+		int index = x*matrixx + y;
 		//если находимся вне массива, то возвращаемся в нулевое значение(максимум)
 		if (x < 0 || x >= Lsize || y < 0 || y >= Wsize)
 		{
 			return new Vector3(0, 0, 0);
 		}
 		//смотрим уровень
-		int level = PathFlight[mind];
+		int level = PathFlight[index];
 		//записываем координаты
-		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, (float)(Flight[mind]), (float)(y*SGrid)+centr.z)-stay;
+		Vector3 cor = new Vector3((float)(x*SGrid)+centr.x, Flight[index], (float)(y*SGrid)+centr.z)-stay;
 		//записываем в сомнительное напрвление
 		Vector3 max = new Vector3(0, 0, 0);
 		//перебираем 8-сосе ячейки, в поиске лучшей ячейки
@@ -551,12 +551,12 @@ public class PathGrid : MonoBehaviour {
 		{
 			int newX = x + xadd8[i];
 			int newY = y + yadd8[i];
-			int Nmind = newX*matrixx + newY;
+			int nextIndex = newX*matrixx + newY;
 			
-			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathFlight[Nmind])
+			if (newX >= 0 && newX < Lsize && newY >= 0 && newY < Wsize && level < PathFlight[nextIndex])
 			{
-				level = PathFlight[Nmind];
-				max = new Vector3((float)(newX*SGrid)+centr.x, (float)(Flight[Nmind]), (float)(newY*SGrid)+centr.z)-stay;
+				level = PathFlight[nextIndex];
+				max = new Vector3((float)(newX*SGrid)+centr.x, Flight[nextIndex], (float)(newY*SGrid)+centr.z)-stay;
 			}
 		}
 		//если мы слишком далеко от лучшей ячейки, то вернем направление к ячейке, если поинуть радиус и ячейка не является тупиком
