@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves one tile at a time toward its destination, and only picks the next tile once it has arrived.
+/// Moves one tile at a time toward its destination, and only picks the next tile once it has fully arrived.
 /// </summary>
 public class Enemy : MonoBehaviour {
 
